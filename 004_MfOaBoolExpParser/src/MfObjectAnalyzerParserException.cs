@@ -1,0 +1,15 @@
+//; -*- mode: c#;-*-
+using System;
+
+namespace MfOaBoolExpParser
+{
+    /// <summary>
+    /// The exception raised for malformed expressions and invalid variable definitions.
+    /// </summary>
+    public class MfObjectAnalyzerParserException : Exception
+    {
+        public MfObjectAnalyzerParserException() { }
+        public MfObjectAnalyzerParserException(string message) : base(message) { }
+        public MfObjectAnalyzerParserException(string message, Exception inner) : base(message, inner) { }
+    }
+}
