@@ -262,7 +262,7 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
             // order.
             patterns = dateFormatJObject.SelectTokens($"{countryLanguage}.pattern").Children().Values<string>().ToList();
 
-            localizedMonths = dateFormatJObject.SelectTokens($"{countryLanguage}.months").Children().Values<JProperty>().ToDictionary(x => x.Name, x => x.Value<int>(), StringComparer.OrdinalIgnoreCase);
+            localizedMonths = dateFormatJObject.SelectTokens($"{countryLanguage}.months").Children().Cast<JProperty>().ToDictionary(x => x.Name, x => (int)x.Value, StringComparer.OrdinalIgnoreCase);
             Dictionary<string, int> localizedMonthsWithRemovedDiacritics = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
             // Adds a diacritic-free spelling for each month that had any, so "kesakuuta" resolves
@@ -281,7 +281,7 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
                 localizedMonths.Add(key, localizedMonthsWithRemovedDiacritics[key]);
             }
 
-            localizedShortMonths = dateFormatJObject.SelectTokens($"{countryLanguage}.shortMonths").Children().Values<JProperty>().ToDictionary(x => x.Name, x => x.Value<int>(), StringComparer.OrdinalIgnoreCase);
+            localizedShortMonths = dateFormatJObject.SelectTokens($"{countryLanguage}.shortMonths").Children().Cast<JProperty>().ToDictionary(x => x.Name, x => (int)x.Value, StringComparer.OrdinalIgnoreCase);
             Dictionary<string, int> localizedShortMonthsWithRemovedDiacritics = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
             foreach (string key in localizedShortMonths.Keys)
