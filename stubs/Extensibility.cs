@@ -109,3 +109,16 @@ namespace CyviRel.Extensibility.Applications
         }
     }
 }
+
+namespace CyviRel.Extensibility.IntelligenceServices
+{
+    /// <summary>
+    /// A suggested metadata value with the confidence the suggestion engine gave it.
+    /// </summary>
+    public class MetadataSuggestion
+    {
+        public string Value { get; set; }
+
+        public double Confidence { get; set; }
+    }
+}

@@ -241,12 +241,11 @@ namespace MfOaBoolExpParser
         }
 
         /// <summary>
-        /// Replaces name(args) with "F&lt;n&gt;". Only the text up to the first ')' is taken, so
-        /// the arguments must already be flat tokens.
+        /// Replaces name(args) with "F&lt;n&gt;", inner calls first: a call whose arguments still
+        /// hold a '(' is left for a later pass, and passes repeat until nothing changes.
         /// </summary>
         private string ParseFunctions(string exp)
         {
-            int curFunctionIndex = 0;
             string modifiedExpString = "";
 
             for (int i = 0; i < exp.Length; i++)
@@ -265,6 +264,11 @@ namespace MfOaBoolExpParser
                         }
 
                         string arguments = exp.Substring(i + 1, j - i - 1);
+                        if (arguments.Contains('('))
+                        {
+                            modifiedExpString += exp[i];
+                            continue;
+                        }
                         var arg1args = arguments.Split(',');
                         // String.Split always returns at least one element, so an empty argument
                         // list gives one empty argument rather than throwing.
@@ -284,7 +288,7 @@ namespace MfOaBoolExpParser
                         modifiedExpString = modifiedExpString.Substring(0, modifiedExpString.Length - keyword.Length);
 
                         functionTerms.Add(functionTerm);
-                        modifiedExpString += "F" + (curFunctionIndex++);
+                        modifiedExpString += "F" + (functionTerms.Count - 1);
 
                         // Advances to the ')' so the loop increment steps past it.
                         i += arguments.Length + 1;
@@ -295,7 +299,7 @@ namespace MfOaBoolExpParser
                 modifiedExpString += exp[i];
             }
 
-            return modifiedExpString;
+            return modifiedExpString == exp ? modifiedExpString : ParseFunctions(modifiedExpString);
         }
 
         /// <summary>
