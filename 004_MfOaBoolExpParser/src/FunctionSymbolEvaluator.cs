@@ -207,7 +207,7 @@ namespace MfOaBoolExpParser
                 {
                     if (args.Count != 2) throw BadArguments(function);
                     string name = variableTerms[Expect(args[0], 'V', function)].Name;
-                    var results = ValuesOf(name).ToList().Select(v => EvaluateWithBinding(name, v, args[1]));
+                    var results = ValuesOf(name).Select(v => EvaluateWithBinding(name, v, args[1]));
                     return function.Name == "allof" ? results.All(x => x) : function.Name == "anyof" ? results.Any(x => x) : !results.Any(x => x);
                 }
                 case "parmonad":
