@@ -109,8 +109,8 @@ namespace Enterprise.Tests
 
             var loaded = Load(true);
             Assert.Equal((6, 5), (loaded.GetNodeCount(), loaded.GetEdgeCount()));
-            Assert.Equal(new[] { ("north star bank", 21) }, loaded.FindMatches("north north star bank").Select(m => (m.OutputText, m.EndIndex)));
-            Assert.Equal(new[] { ("star bank", 21) }, Load(false).FindMatches("north north star bank").Select(m => (m.OutputText, m.EndIndex)));
+            Assert.Equal(new[] { ("north star bank", "north star bank", 6, 21) }, loaded.FindMatches("north north star bank").Select(m => (m.OutputText, m.MatchedText, m.StartIndex, m.EndIndex)));
+            Assert.Equal(new[] { ("star bank", "star bank", 12, 21) }, Load(false).FindMatches("north north star bank").Select(m => (m.OutputText, m.MatchedText, m.StartIndex, m.EndIndex)));
         }
 
         [Fact]

@@ -431,14 +431,12 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
             {
                 return resultList;
             }
+            var tokenStarts = new List<int>();
             foreach (Match match in matches)
             {
-                // The start of a match is recorded only when leaving the start node, so after a
-                // failure jump the reported span still begins where the earlier attempt began.
-                if (currentNode.Equals(startNode))
-                {
-                    startIndex = match.Index;
-                }
+                // Each token's start is kept, so a match's span begins at the first of the phrase's
+                // Depth tokens, also after a failure jump.
+                tokenStarts.Add(match.Index);
 
                 PhraseStateMachineNode returnState = null;
                 string word = Normalizer(match.Value);
@@ -472,6 +470,7 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
                 if (returnState.OutputState)
                 {
                     int endIndex = match.Index + match.Length;
+                    startIndex = tokenStarts[tokenStarts.Count - returnState.Depth];
 
                     var entry = new PhraseStateMachineMatch(
                             returnState,
