@@ -83,6 +83,13 @@ namespace Enterprise.Tests
             Assert.Equal((6, 10), (satisfying.Count, remaining.Count));
             Assert.All(satisfying.Concat(remaining), c => Assert.Equal(new[] { "type", "amount", "org", "date" }, c.assignments.Select(a => a.Name)));
             Assert.Throws<MfObjectAnalyzerParserException>(() => new Parser().Evaluate(null, new List<VariableAssignment> { Var("a", Mds("x")), Var("a", Mds("y")) }, null, out _, out _));
+
+            var all = new Parser();
+            all.Parse("var_above($a, \"0.6\")");
+            Assert.True(all.Evaluate(null, new List<VariableAssignment> { Var("a", Mds("Alpha Oy", 0.9), Mds("Beta", 0.9)), Var("b", Mds("Alpha Oy"), Mds("Gamma")) }, null, out satisfying, out remaining));
+            Assert.Equal((4, 0), (satisfying.Count, remaining.Count));
+            Assert.False(all.Evaluate(null, new List<VariableAssignment> { Var("b", Mds("Alpha Oy"), Mds("Gamma")) }, null, out satisfying, out remaining));
+            Assert.Equal(new[] { "Alpha Oy", "Gamma" }, remaining.Select(c => c.assignments.Single().ValueOrNull.Value));
         }
 
         [Fact]

@@ -500,13 +500,17 @@ namespace MfOaBoolExpParser
                         continue;
                     }
                     // Expanding an empty list would create a fresh combination, so an empty
-                    // satisfying list is left empty.
+                    // result list is left empty; the remaining list is expanded anyway when
+                    // nothing was evaluated.
                     if (satisfyingCombinations.Count > 0)
                     {
                         AddNewVariableAssignmentToCombinations(ref satisfyingCombinations, newVa);
                     }
 
-                    AddNewVariableAssignmentToCombinations(ref remainingCombinations, newVa);
+                    if (remainingCombinations.Count > 0 || variableValues.Count == 0)
+                    {
+                        AddNewVariableAssignmentToCombinations(ref remainingCombinations, newVa);
+                    }
                 }
             } else
             {
