@@ -431,12 +431,12 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
             {
                 return resultList;
             }
-            var tokenStarts = new List<int>();
+            int tokenCount = 0;
             foreach (Match match in matches)
             {
-                // Each token's start is kept, so a match's span begins at the first of the phrase's
-                // Depth tokens, also after a failure jump.
-                tokenStarts.Add(match.Index);
+                // Tokens are counted, so a match's span begins at the first of the phrase's Depth
+                // tokens, also after a failure jump.
+                tokenCount++;
 
                 PhraseStateMachineNode returnState = null;
                 string word = Normalizer(match.Value);
@@ -470,7 +470,7 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
                 if (returnState.OutputState)
                 {
                     int endIndex = match.Index + match.Length;
-                    startIndex = tokenStarts[tokenStarts.Count - returnState.Depth];
+                    startIndex = matches[tokenCount - returnState.Depth].Index;
 
                     var entry = new PhraseStateMachineMatch(
                             returnState,
