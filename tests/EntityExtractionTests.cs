@@ -73,6 +73,8 @@ namespace Enterprise.Tests
             Assert.Equal("", normalizer.NormalizeValue("", NormalizationCode.BooleanAsTrueIfNotEmpty, null));
             Assert.Equal(" 42 ", normalizer.NormalizeValue(" 42 ", NormalizationCode.Integer, null));
             Assert.Equal("1,5", normalizer.NormalizeValue("1,5", NormalizationCode.Real, null));
+            Assert.Equal("5 March 2024", normalizer.NormalizeValue("5 March 2024", NormalizationCode.Date, CultureInfo.InvariantCulture));
+            Assert.Equal("Mar. 3, 2020", normalizer.NormalizeValue("Mar. 3, 2020", NormalizationCode.DateEnUs, CultureInfo.InvariantCulture));
             Assert.Equal("abc", normalizer.NormalizeValue("abc", "Colour", null));
             Assert.Contains("Warning: Warning: Unknown normalization method (Colour) called.", log);
         }

@@ -74,7 +74,6 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Normalization {
             try {
                 if (normalizationCode.StartsWith(NormalizationCode.Date)) {
                     retval = NormalizeAsDate(source, normalizationCode, cultureInfo, @"Date\((?<value>[^)]*)\)");
-                    return retval;
                 } else if (normalizationCode.StartsWith(NormalizationCode.BooleanAsTrueIfNotEmpty)) {
                     retval = "";
                     if (!string.IsNullOrEmpty(source))
