@@ -91,6 +91,19 @@ namespace Enterprise.Tests
             var matches = machine.FindMatches("Paid to ACME oy and to Acme Group Oy");
             Assert.Equal(new[] { ("Acme Oy", "ACME oy", 8, 15), ("Acme Group Oy", "Acme Group Oy", 23, 36) },
                 matches.Select(m => (m.OutputText, m.MatchedText, m.StartIndex, m.EndIndex)));
+
+            var cased = new PhraseStateMachine();
+            cased.AddPhrase("d", "Star Bank", "Organization", 1.0);
+            cased.AddPhrase("d", "BANK Account", "Organization", 1.0);
+            Assert.Equal(new[] { "Star Bank", "BANK Account" }, cased.FindMatches("star bank account").Select(m => m.OutputText));
+
+            var nested = new PhraseStateMachine();
+            foreach (var phrase in new[] { "bank card fee", "star bank", "north star bank", "the north star bank card offer" })
+            {
+                nested.AddPhrase("d", phrase, "Organization", 1.0);
+            }
+            Assert.Equal(new[] { ("north star bank", 4, 19), ("bank card fee", 15, 28) },
+                nested.FindMatches("the north star bank card fee").Select(m => (m.OutputText, m.StartIndex, m.EndIndex)));
         }
 
         [Fact]

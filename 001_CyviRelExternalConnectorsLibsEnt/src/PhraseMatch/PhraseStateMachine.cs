@@ -181,26 +181,26 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
                     if (!stateExists)
                     {
                         // Depth is always at least 1 here, so every new node is indexed under its
-                        // unnormalized word.
+                        // normalized word, the key of its edge.
                         if (goingTo.Depth > 0)
                         {
                             // Add to the index.
-                            this.AddToIndex(word, goingTo);
+                            this.AddToIndex(normalizedWord, goingTo);
                         }
 
                         /*
 						 * Check for collision
 						 */
-                        if (this.IndexContains(word) && !this.enableBulkLoad)
+                        if (this.IndexContains(normalizedWord) && !this.enableBulkLoad)
                         {
-                            var nodeList = this.GetListFromIndex(word);
+                            var nodeList = this.GetListFromIndex(normalizedWord);
                             foreach (var node in nodeList)
                             {
                                 // Depth-1 nodes always fail back to the start, so only deeper
                                 // nodes need a recomputed link.
                                 if (node.Depth > 1)
                                 {
-                                    CalculateFailureTransition(node, word);
+                                    CalculateFailureTransition(node, normalizedWord);
                                 }
                                 else
                                 {
@@ -214,9 +214,9 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
 
                     // Reports every complete phrase whose node is indexed under a word of the new
                     // phrase, including the phrase just added.
-                    if (this.ReturnAfterAddition && this.IndexContains(word))
+                    if (this.ReturnAfterAddition && this.IndexContains(normalizedWord))
                     {
-                        var sharedNodeList = this.GetListFromIndex(word);
+                        var sharedNodeList = this.GetListFromIndex(normalizedWord);
 
                         foreach (var node in sharedNodeList)
                         {
@@ -284,22 +284,12 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
         /// <param name="edge">Edge of the node.</param>
         private void CalculateFailureTransition(PhraseStateMachineNode state, string edge)
         {
-            // Uses the parent's failure target and at most one more failure step; it does not
-            // follow the full chain to the start.
+            // Follows the failure chain from the parent's failure target until a state with the
+            // edge, or the start, is reached.
             var gotBackState = state.ParentNode.FailureFunction;
-            if (!gotBackState.Equals(this.GetStartNode()))
+            while (!gotBackState.Equals(this.GetStartNode()) && !gotBackState.ContainsEdge(edge))
             {
-                if (!gotBackState.ContainsEdge(edge))
-                {
-                    if (gotBackState.FailureFunction.ContainsEdge(edge))
-                    {
-                        gotBackState = gotBackState.FailureFunction;
-                    }
-                    else
-                    {
-                        gotBackState = GetStartNode();
-                    }
-                }
+                gotBackState = gotBackState.FailureFunction;
             }
 
             if (!gotBackState.ContainsEdge(edge) && gotBackState.Equals(this.GetStartNode()))
@@ -334,8 +324,8 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
         {
             if (!this.IndexContains(word))
             {
-                // The index is keyed by the word as written, while edges use the normalized word,
-                // so differently cased words get separate index entries.
+                // The index is keyed by the normalized word, as the edges are, so differently
+                // cased words share an entry.
                 this.Data.NodeListByWord.Add(word, new List<PhraseStateMachineNode>());
             }
             this.Data.NodeListByWord.TryGetValue(word, out var list);
@@ -465,15 +455,21 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
                     }
                 }
 
-                // Only phrases that end at this exact token are reported; shorter phrases found
-                // through a failure link are not.
-                if (returnState.OutputState)
+                // The longest phrase that ends at this token is reported: the state's own, or else
+                // the first on its failure chain, such as a shorter phrase that ends inside a
+                // longer, unfinished one.
+                var outputState = returnState;
+                while (outputState != null && !outputState.OutputState)
+                {
+                    outputState = outputState.FailureFunction;
+                }
+                if (outputState != null)
                 {
                     int endIndex = match.Index + match.Length;
-                    startIndex = matches[tokenCount - returnState.Depth].Index;
+                    startIndex = matches[tokenCount - outputState.Depth].Index;
 
                     var entry = new PhraseStateMachineMatch(
-                            returnState,
+                            outputState,
                             text.Substring(startIndex, endIndex - startIndex),
                             startIndex,
                             endIndex);
