@@ -164,6 +164,9 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Eduction {
 
                     try {
                         process.Kill();
+                        // Waits for the redirected output to end, so no line is appended after
+                        // it is cleared below.
+                        process.WaitForExit();
                     }
                     catch (Exception e) {
                         addMsg.Invoke("Problems with killing the grammar tool process: " + e.ToString(), VerbosityOptions.Error);

@@ -154,9 +154,9 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch {
                 .Append("Type = ").Append(PhraseType).Append(System.Environment.NewLine);
 
             if (NodeByWord.Count > 0)
-                value.Append("EdgeList = ").Append(NodeByWord.Keys).Append(System.Environment.NewLine);
+                value.Append("EdgeList = ").Append(string.Join(", ", NodeByWord.Keys)).Append(System.Environment.NewLine);
 
-            value.Append("Doc List = ").Append(WeightByDocumentId).Append(System.Environment.NewLine)
+            value.Append("Doc List = ").Append(string.Join(", ", WeightByDocumentId)).Append(System.Environment.NewLine)
             .Append("OutputState(Y/N) = ").Append(OutputState).Append(System.Environment.NewLine)
             .Append("Failure Node = ").Append(FailureFunction?.NodeId).Append(System.Environment.NewLine)
             .Append("Parent Node = ").Append(ParentNode?.NodeId).Append(System.Environment.NewLine);
