@@ -112,9 +112,9 @@ namespace MfOaBoolExpParser
 
                 if (isInsideStringLiteral && exp[i] == '\\')
                 {
-                    // A backslash as the last character makes this index run past the end and
-                    // throw IndexOutOfRangeException instead of a parser exception.
-                    if (exp[i + 1] != '\\' && exp[i + 1] != '\"')
+                    // A backslash as the last character skips the check, so the literal is reported
+                    // as unclosed.
+                    if (i + 1 < exp.Length && exp[i + 1] != '\\' && exp[i + 1] != '\"')
                     {
                         throw new MfObjectAnalyzerParserException("Bad literal string escape sequence (at char " + i + ", starting from \"" + exp.Substring(literalStartIndex) + "\"); the only allowed escape sequences are \"\\\\\" and \"\\\"\".");
                     }
@@ -255,9 +255,8 @@ namespace MfOaBoolExpParser
                     string keyword = CheckIfAcceptableFunctionName(exp, i);
                     if (!string.IsNullOrEmpty(keyword))
                     {
-                        // IndexOf returns -1 when there is no ')', so j becomes i - 1 here and the
-                        // -1 check never matches.
-                        int j = i + exp.Substring(i).IndexOf(')');
+                        // IndexOf returns -1 when there is no ')' after the '('.
+                        int j = exp.IndexOf(')', i);
                         if (j == -1)
                         {
                             throw new MfObjectAnalyzerParserException("Function " + keyword + " is missing the closing ')' char.");
@@ -380,10 +379,9 @@ namespace MfOaBoolExpParser
             int bracketCount = 0;
             for (int i = 0; i < s.Length; i++)
             {
-                // The '!', '<' and '>' tests all apply to the same character, so this condition
-                // can never be true.
+                // A '=' that is not part of "==", "!=", "<=" or ">=".
                 if (i > 0 && i < s.Length - 1 && s[i] == '=' &&
-                    s[i - 1] == '!' && s[i - 1] == '<' && s[i - 1] == '>' && s[i + 1] == '=')
+                    s[i - 1] != '!' && s[i - 1] != '<' && s[i - 1] != '>' && s[i - 1] != '=' && s[i + 1] != '=')
                 {
                     throw new MfObjectAnalyzerParserException("Equality comparison should be done using ==, not =.");
                 }
