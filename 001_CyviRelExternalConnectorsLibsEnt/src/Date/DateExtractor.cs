@@ -269,9 +269,9 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
             // like "kesäkuuta". Dictionary.Add throws if the cleaned key already exists.
             foreach (string key in localizedMonths.Keys)
             {
-                int un = 0;
-                string cleanKey = key.ReplaceDiacritics(out un);
-                if (un != 0)
+                int removedMarks = 0;
+                string cleanKey = key.ReplaceDiacritics(out removedMarks);
+                if (removedMarks != 0)
                 {
                     localizedMonthsWithRemovedDiacritics.Add(cleanKey, localizedMonths[key]);
                 }
@@ -286,9 +286,9 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
 
             foreach (string key in localizedShortMonths.Keys)
             {
-                int un = 0;
-                string cleanKey = key.ReplaceDiacritics(out un);
-                if (un != 0)
+                int removedMarks = 0;
+                string cleanKey = key.ReplaceDiacritics(out removedMarks);
+                if (removedMarks != 0)
                 {
                     localizedShortMonthsWithRemovedDiacritics.Add(cleanKey, localizedShortMonths[key]);
                 }
@@ -375,11 +375,11 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
             // This should find following
             // 20/02/2016
             // 20.03.2016
-            var year4 = "(\\d{1,2}[\\" + dateSeparator[0] + "]\\d{1,2}[\\" + dateSeparator[0] + "][12]\\d{3})";
-            var month4 = "(\\d{1,2}[\\" + dateSeparator[1] + "]\\d{1,2}[\\" + dateSeparator[1] + "][12]\\d{3})";
-            var day4 = "(\\d{1,2}[\\" + dateSeparator[2] + "]\\d{1,2}[\\" + dateSeparator[2] + "][12]\\d{3})";
+            var dashSeparated = "(\\d{1,2}[\\" + dateSeparator[0] + "]\\d{1,2}[\\" + dateSeparator[0] + "][12]\\d{3})";
+            var slashSeparated = "(\\d{1,2}[\\" + dateSeparator[1] + "]\\d{1,2}[\\" + dateSeparator[1] + "][12]\\d{3})";
+            var dotSeparated = "(\\d{1,2}[\\" + dateSeparator[2] + "]\\d{1,2}[\\" + dateSeparator[2] + "][12]\\d{3})";
             // Each alternative requires the same separator twice, so "20/02.2016" does not match.
-            var pattern = "\\b(?:" + year4 + "|" + month4 + "|" + day4 + ")\\b";
+            var pattern = "\\b(?:" + dashSeparated + "|" + slashSeparated + "|" + dotSeparated + ")\\b";
 
             try
             {
@@ -445,10 +445,10 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
         private List<EntityAnnotation> ExtractAnyShortDates2DigitYear(string plainText, string annotationType, double confidence, char[] dateSeparator, int matchLimit)
         {
             var matchesList = new List<EntityAnnotation>();
-            var year2 = "(\\d{1,2}[\\" + dateSeparator[0] + "]\\d{1,2}[\\" + dateSeparator[0] + "]\\d{1,2})";
-            var month2 = "(\\d{1,2}[\\" + dateSeparator[1] + "]\\d{1,2}[\\" + dateSeparator[1] + "]\\d{1,2})";
-            var day2 = "(\\d{1,2}[\\" + dateSeparator[2] + "]\\d{1,2}[\\" + dateSeparator[2] + "]\\d{1,2})";
-            var pattern = "\\b(?:" + year2 + "|" + month2 + "|" + day2 + ")\\b";
+            var dashSeparated = "(\\d{1,2}[\\" + dateSeparator[0] + "]\\d{1,2}[\\" + dateSeparator[0] + "]\\d{1,2})";
+            var slashSeparated = "(\\d{1,2}[\\" + dateSeparator[1] + "]\\d{1,2}[\\" + dateSeparator[1] + "]\\d{1,2})";
+            var dotSeparated = "(\\d{1,2}[\\" + dateSeparator[2] + "]\\d{1,2}[\\" + dateSeparator[2] + "]\\d{1,2})";
+            var pattern = "\\b(?:" + dashSeparated + "|" + slashSeparated + "|" + dotSeparated + ")\\b";
             var timeSpan = TimeSpan.FromSeconds(timeoutInSeconds);
             var regex = new Regex(pattern, RegexOptions.Singleline, timeSpan);
 
@@ -521,9 +521,9 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
             {
                 return null;
             }
-            var etn = new EntityAnnotation(convertedDate, annotationType, this.entitySourceName, startIndex, endIndex, confidence);
-            etn.Occurrences[0].Text = matchedDate;
-            return etn;
+            var annotation = new EntityAnnotation(convertedDate, annotationType, this.entitySourceName, startIndex, endIndex, confidence);
+            annotation.Occurrences[0].Text = matchedDate;
+            return annotation;
         }
 
         private string ConvertDateAccordingToEndianness(Endianness endianness, string dateString, char[] dateSeparator)
@@ -584,16 +584,16 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
                 // In 2024: base 2000; 1999 - 2024 gives -25... e.g. 95 → 1995 (2024-1995=29 ≤ 50),
                 // 60 → 1960 (64 > 50 gives 2060). Any year up to 50 back lands in the previous
                 // century; the rest in this one.
-                var centuryBase1 = (int)Math.Floor(System.DateTime.Now.Year / 100.0) * 100;
-                if (System.DateTime.Now.Year - (centuryBase1 - 100 + twoDigitYear) <= 50)
+                var centuryBase = (int)Math.Floor(System.DateTime.Now.Year / 100.0) * 100;
+                if (System.DateTime.Now.Year - (centuryBase - 100 + twoDigitYear) <= 50)
                 {
                     // 19/20XX
-                    return centuryBase1 - 100 + twoDigitYear;
+                    return centuryBase - 100 + twoDigitYear;
                 }
                 else
                 {
                     // 20/21XX
-                    return centuryBase1 + twoDigitYear;
+                    return centuryBase + twoDigitYear;
                 }
             }
             return 0;
