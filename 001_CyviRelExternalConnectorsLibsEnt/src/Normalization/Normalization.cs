@@ -161,14 +161,14 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Normalization {
                     // caller returns the source unchanged.
                     if (source.IndexOf(".") >= 0)
                         return "";
-                    string cs = "stndrdth";
-                    bool ah = false;
+                    string ordinalSuffixLetters = "stndrdth";
+                    bool digitSeen = false;
                     foreach (char c in source) {
                         if (char.IsDigit(c))
-                            ah = true;
+                            digitSeen = true;
                         // Letters of ordinal suffixes are dropped only after the first digit, so
                         // "March 3rd" becomes "March 3 " while the month name keeps its letters.
-                        if (!ah || cs.IndexOf(char.ToLower(c)) < 0)
+                        if (!digitSeen || ordinalSuffixLetters.IndexOf(char.ToLower(c)) < 0)
                             retval += c;
                     }
                 } else {
