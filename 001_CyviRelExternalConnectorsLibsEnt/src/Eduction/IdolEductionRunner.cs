@@ -58,19 +58,19 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Eduction {
                 if (fullUtf8Text[0] == 0xef && fullUtf8Text[1] == 0xbb && fullUtf8Text[2] == 0xbf)
                     utf8ByteOrderMark = 3; // https://docs.microsoft.com/en-us/dotnet/api/system.text.encoding.utf8?view=netcore-3.1
                 tempConfigFile = Path.GetTempFileName();
-                string ns = System.Environment.NewLine;
-                File.WriteAllText(tempConfigFile, "[Eduction]" + ns);
-                File.AppendAllText(tempConfigFile, "ResourceFiles=" + grammars + ns);
+                string newLine = System.Environment.NewLine;
+                File.WriteAllText(tempConfigFile, "[Eduction]" + newLine);
+                File.AppendAllText(tempConfigFile, "ResourceFiles=" + grammars + newLine);
                 int i = 0;
                 foreach (var e in configuration.Entities) {
                     // Entities are numbered from 0 in set order, each mapped to a matching FIELDn.
-                    File.AppendAllText(tempConfigFile, "Entity" + i.ToString() + "=" + e + ns);
-                    File.AppendAllText(tempConfigFile, "EntityField" + i.ToString() + "=FIELD" + i.ToString() + ns);
+                    File.AppendAllText(tempConfigFile, "Entity" + i.ToString() + "=" + e + newLine);
+                    File.AppendAllText(tempConfigFile, "EntityField" + i.ToString() + "=FIELD" + i.ToString() + newLine);
                     i++;
                 }
 
                 if (!string.IsNullOrEmpty(tangibleCharsList))
-                    File.AppendAllText(tempConfigFile, "TangibleCharacters=" + tangibleCharsList + ns);
+                    File.AppendAllText(tempConfigFile, "TangibleCharacters=" + tangibleCharsList + newLine);
 
                 command = "e -q -l edklib.kgt -i \"" + tempTextFile + "\"  -c \"" + tempConfigFile + "\" ";
                 idolResult = ExecuteShellCommand(ResolvedGrammarInfoExtractorToolPath, command, grammars + ":" + entityFields);
@@ -108,8 +108,6 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Eduction {
                 addMsg.Invoke(errorBuilder.ToString(), VerbosityOptions.Error);
                 return resultByConceptName;
             }
-
-            var fileNode = doc.DocumentElement.SelectSingleNode("/MATCHLIST/DOCUMENT");
 
             // The tool offsets count bytes including the mark, so the characters it decodes to are
             // subtracted.
