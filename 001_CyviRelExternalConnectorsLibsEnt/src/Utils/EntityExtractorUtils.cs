@@ -24,7 +24,7 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Utils {
 
                 // Removes all punctuation, whitespace and '|', so "The Acme, Inc." becomes
                 // "acmeinc".
-                return new Regex(@"[\p{P}|\s]+", RegexOptions.None, TimeSpan.FromSeconds(2)).Replace(orig, "");
+                return new Regex(@"[\p{P}|\s]+", RegexOptions.None, DefaultRegexTimeout).Replace(orig, "");
             };
         }
 
