@@ -286,29 +286,29 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.PhraseMatch
         {
             // Follows the failure chain from the parent's failure target until a state with the
             // edge, or the start, is reached.
-            var gotBackState = state.ParentNode.FailureFunction;
-            while (!gotBackState.Equals(this.GetStartNode()) && !gotBackState.ContainsEdge(edge))
+            var fallbackState = state.ParentNode.FailureFunction;
+            while (!fallbackState.Equals(this.GetStartNode()) && !fallbackState.ContainsEdge(edge))
             {
-                gotBackState = gotBackState.FailureFunction;
+                fallbackState = fallbackState.FailureFunction;
             }
 
-            if (!gotBackState.ContainsEdge(edge) && gotBackState.Equals(this.GetStartNode()))
+            if (!fallbackState.ContainsEdge(edge) && fallbackState.Equals(this.GetStartNode()))
             {
                 state.FailureFunction = this.GetStartNode();
             }
-            else if (gotBackState.ContainsEdge(edge))
+            else if (fallbackState.ContainsEdge(edge))
             {
-                PhraseStateMachineNode ins = gotBackState.GetEdge(edge);
-                state.FailureFunction = ins;
-                ins.AddIncomingFailureFunction(state);
+                PhraseStateMachineNode failureTarget = fallbackState.GetEdge(edge);
+                state.FailureFunction = failureTarget;
+                failureTarget.AddIncomingFailureFunction(state);
 
-                // Passes the incoming failure links up along ins's failure chain until it reaches
-                // the start.
-                while (!ins.FailureFunction.Equals(this.GetStartNode()))
+                // Passes the incoming failure links up along the target's failure chain until it
+                // reaches the start.
+                while (!failureTarget.FailureFunction.Equals(this.GetStartNode()))
                 {
-                    PhraseStateMachineNode con = ins.FailureFunction;
-                    con.AddIncomingFailureFunctions(ins.IncomingFailureFunctions);
-                    ins = con;
+                    PhraseStateMachineNode nextTarget = failureTarget.FailureFunction;
+                    nextTarget.AddIncomingFailureFunctions(failureTarget.IncomingFailureFunctions);
+                    failureTarget = nextTarget;
                 }
             }
             else
