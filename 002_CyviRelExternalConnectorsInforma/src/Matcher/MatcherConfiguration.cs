@@ -22,8 +22,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Shared.Matcher
         {
             try
             {
-                byte[] resource = Properties.Resources.matcher_default_config;
-                return System.Text.Encoding.UTF8.GetString(resource);
+                return System.Text.Encoding.UTF8.GetString(Properties.Resources.matcher_default_config);
             }
             catch (Exception ex)
             {

@@ -171,8 +171,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Shared.Idol.Configurat
         {
             try
             {
-                byte[] default_config = Properties.Resources.default_config;
-                return System.Text.Encoding.UTF8.GetString(default_config);
+                return System.Text.Encoding.UTF8.GetString(Properties.Resources.default_config);
             }
             catch (Exception ex)
             {
