@@ -127,8 +127,8 @@ namespace MfOaBoolExpParser
                 {
                     isInsideStringLiteral = false;
                     modifiedExpString += "S" + (curStringLiteralIndex++);
-                    string stringliteralstart_end = exp.Substring(literalStartIndex + 1, i - (literalStartIndex + 1));
-                    stringLiteralTerms.Add(new StringLiteralTerm(stringliteralstart_end));
+                    string literalText = exp.Substring(literalStartIndex + 1, i - (literalStartIndex + 1));
+                    stringLiteralTerms.Add(new StringLiteralTerm(literalText));
                     continue;
                 }
 
@@ -221,13 +221,13 @@ namespace MfOaBoolExpParser
                 return "";
             }
 
-            int startIndexKw = i - 1;
+            int keywordStartIndex = i - 1;
             for (int j = i-1; j >= 0; j--)
             {
                 if (!(char.IsLetterOrDigit(exp[j]) || 
                     exp[j] == '_'))
                 {
-                    if (j == startIndexKw)
+                    if (j == keywordStartIndex)
                     {
                         return "";
                     } else
@@ -235,9 +235,9 @@ namespace MfOaBoolExpParser
                         break;
                     }
                 }
-                startIndexKw = j;
+                keywordStartIndex = j;
             }
-            return exp.Substring(startIndexKw, i - startIndexKw).Trim();
+            return exp.Substring(keywordStartIndex, i - keywordStartIndex).Trim();
         }
 
         /// <summary>
@@ -268,18 +268,18 @@ namespace MfOaBoolExpParser
                             modifiedExpString += exp[i];
                             continue;
                         }
-                        var arg1args = arguments.Split(',');
+                        var argumentTokens = arguments.Split(',');
                         // String.Split always returns at least one element, so an empty argument
                         // list gives one empty argument rather than throwing.
-                        if (arg1args.Length == 0)
+                        if (argumentTokens.Length == 0)
                         {
                             throw new MfObjectAnalyzerParserException("Function " + keyword + " is missing arguments.");
                         }
 
                         FunctionTerm functionTerm = new FunctionTerm(keyword);
-                        foreach (string arg1arg in arg1args)
+                        foreach (string argumentToken in argumentTokens)
                         {
-                            functionTerm.termReferences.Add(arg1arg);
+                            functionTerm.termReferences.Add(argumentToken);
                         }
 
                         // Removes the function name that was already copied to the output before
@@ -365,10 +365,9 @@ namespace MfOaBoolExpParser
                 }
             }
 
-            var outExp = expWithFunctionsParsed;
-            DebugInfo.AddMsgLine("Result Precompiled expression string: " + outExp);
-            PreCompiledExpressionString = outExp;
-            return outExp;
+            DebugInfo.AddMsgLine("Result Precompiled expression string: " + expWithFunctionsParsed);
+            PreCompiledExpressionString = expWithFunctionsParsed;
+            return expWithFunctionsParsed;
         }
 
         /// <summary>
@@ -418,14 +417,14 @@ namespace MfOaBoolExpParser
             out List<VariableValueList> satisfyingCombinations,
             out List<VariableValueList> remainingCombinations, bool computeSatisfyingCombinations = true)
         {
-            List<string> newVarAssNames = new List<string>();
+            List<string> newAssignmentNames = new List<string>();
             foreach (VariableAssignment newVa in newVariableAssignments)
             {
-                if (newVarAssNames.Contains(newVa.Name))
+                if (newAssignmentNames.Contains(newVa.Name))
                 {
                     throw new MfObjectAnalyzerParserException("Variable " + newVa.Name + " is ambiguous since defined with multiple assignments.");
                 }
-                newVarAssNames.Add(newVa.Name);
+                newAssignmentNames.Add(newVa.Name);
             }
             if (variableValues == null)
             {
@@ -484,16 +483,16 @@ namespace MfOaBoolExpParser
             {
                 foreach (VariableAssignment newVa in newVariableAssignments)
                 {
-                    bool cont = false;
+                    bool isReferenced = false;
                     foreach (VariableTerm vt in variableTerms)
                     {
                         if (vt.Name.Equals(newVa.Name))
                         {
-                            cont = true;
+                            isReferenced = true;
                             break;
                         }
                     }
-                    if (cont)
+                    if (isReferenced)
                     {
                         continue;
                     }
@@ -523,18 +522,18 @@ namespace MfOaBoolExpParser
         /// example, 2 existing combinations and 3 values give 6. Contextual variables and
         /// single-valued variables are appended to each combination without multiplying.
         /// </summary>
-        private void AddNewVariableAssignmentToCombinations(ref List<VariableValueList> satisfyingCombinations, VariableAssignment va)
+        private void AddNewVariableAssignmentToCombinations(ref List<VariableValueList> combinations, VariableAssignment va)
         {
             int numOfNewVariableValues = va.Values.Count;
             if (va.VariableType == VariableType.ContextualFunctionRefVariable || numOfNewVariableValues == 1)
             {
-                if (satisfyingCombinations.Count == 0)
+                if (combinations.Count == 0)
                 {
                     VariableValueList vvl = new VariableValueList();
-                    satisfyingCombinations.Add(vvl);
+                    combinations.Add(vvl);
                 }
 
-                foreach (VariableValueList vvl in satisfyingCombinations)
+                foreach (VariableValueList vvl in combinations)
                 {
                     if (va.VariableType == VariableType.ContextualFunctionRefVariable)
                     {
@@ -549,41 +548,41 @@ namespace MfOaBoolExpParser
                 return;
             }
 
-            if (satisfyingCombinations.Count == 0)
+            if (combinations.Count == 0)
             {
                 foreach (MetadataSuggestion mds in va.Values)
                 {
                     VariableValueList vvl = new VariableValueList();
                     vvl.assignments.Add(new VariableValueAssignment(va.Name, mds));
-                    satisfyingCombinations.Add(vvl);
+                    combinations.Add(vvl);
                 }
             }
             else
             {
-                var lst = new List<VariableValueList>();
+                var expandedCombinations = new List<VariableValueList>();
                 foreach (MetadataSuggestion mds in va.Values)
                 {
-                    var newSatisfyingCombinations = new List<VariableValueList>();
-                    foreach (var oldentries in satisfyingCombinations)
+                    var newCombinations = new List<VariableValueList>();
+                    foreach (var existingCombination in combinations)
                     {
                         // Each value gets its own copy of the assignment lists so the combinations
                         // don't share entries.
                         VariableValueList vvl = new VariableValueList();
-                        foreach (var y in oldentries.assignments)
+                        foreach (var assignment in existingCombination.assignments)
                         {
-                            vvl.assignments.Add(new VariableValueAssignment(y.Name, y.ValueOrNull));
+                            vvl.assignments.Add(new VariableValueAssignment(assignment.Name, assignment.ValueOrNull));
                         }
-                        newSatisfyingCombinations.Add(vvl);
+                        newCombinations.Add(vvl);
                     }
 
                     var currentAssignment = new VariableValueAssignment(va.Name, mds);
-                    foreach (var v in newSatisfyingCombinations)
+                    foreach (var v in newCombinations)
                     {
                         v.assignments.Add(currentAssignment);
-                        lst.Add(v);
+                        expandedCombinations.Add(v);
                     }
                 }
-                satisfyingCombinations = lst;
+                combinations = expandedCombinations;
             }
         }
         
@@ -594,7 +593,7 @@ namespace MfOaBoolExpParser
         {
             string exp = PreCompiledExpressionString;
 
-            FunctionSymbolEvaluator fse =
+            FunctionSymbolEvaluator evaluator =
                 new FunctionSymbolEvaluator(
                     DebugInfo,
                     combination,
@@ -603,7 +602,7 @@ namespace MfOaBoolExpParser
                     variableTerms,
                     functionTerms);
 
-            var evalResult = fse.Evaluate(evaluatorImpl);
+            var evalResult = evaluator.Evaluate(evaluatorImpl);
             DebugInfo.AddMsgLine("  Eval=" + exp);
             DebugInfo.AddMsgLine("  Eval=" + evalResult);
             return evalResult;
