@@ -128,13 +128,13 @@ namespace MfOaBoolExpParser
         /// </summary>
         internal List<InfixFunctionSymbol> GetInfixSymbols(string exp)
         {
-            var List2 = new string[] { "==", "!=", "<=", ">=" };
-            var List1 = new string[] { "<", ">" };
+            var twoCharacterOperators = new string[] { "==", "!=", "<=", ">=" };
+            var oneCharacterOperators = new string[] { "<", ">" };
             List<InfixFunctionSymbol> symbols = new List<InfixFunctionSymbol>();
 
             for (var i = 0; i < exp.Length; i++)
             {
-                foreach (var op in List2)
+                foreach (var op in twoCharacterOperators)
                 {
                     if (i + 1 < exp.Length &&
                         exp[i] == op[0] &&
@@ -165,7 +165,7 @@ namespace MfOaBoolExpParser
 
                 // This loop runs even after a two-character match on the same pass, because the
                 // break above only leaves the inner foreach.
-                foreach (var op in List1)
+                foreach (var op in oneCharacterOperators)
                 {
                     if (i + 1 < exp.Length &&
                         exp[i] == op[0])
